@@ -434,7 +434,7 @@ public class TextWindowController : MonoBehaviour
         now += deltaTime;
     }
 
-    public void OpenWindow(string filename, float speed, int sound)
+    public void OpenWindow(string filename, float speed, int sound = 0)
     {
         //本文取得（改行コードを統一する）
         try
