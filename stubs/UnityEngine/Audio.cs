@@ -16,7 +16,7 @@ namespace UnityEngine
     {
         /// <summary>One-shots by clip name since the last screen block.</summary>
         internal static readonly Dictionary<string, int> shots = new();
-        internal int oneShots;
+        internal readonly List<AudioClip> oneShots = new();
 
         public AudioClip clip;
         public bool loop;
@@ -37,7 +37,7 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
-            oneShots++;
+            oneShots.Add(clip);
             shots[clip.name] = shots.GetValueOrDefault(clip.name) + 1;
         }
 
