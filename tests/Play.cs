@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 /// <summary>Loads the example's scene afresh and steps its loop frame by frame without waiting.</summary>
 static class Play
@@ -20,6 +21,12 @@ static class Play
 
     public static T Field<T>(object obj, string name) =>
         (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(obj);
+
+    public static void Near(Vector3 expected, Vector3 actual, float within = 0.001f)
+    {
+        Vector3 d = expected - actual;
+        Assert.True(MathF.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z) <= within, $"expected {expected}, got {actual}");
+    }
 
     public static void Seconds(float seconds)
     {
