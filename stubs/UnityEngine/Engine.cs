@@ -65,7 +65,7 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
-            return File.Exists(file) ? new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } : null;
+            return File.Exists(file) ? new TextAsset { text = File.ReadAllText(file) } : null;
         }
     }
 
