@@ -62,10 +62,12 @@ public class CharacterIKController : MonoBehaviour
         }
 
         // Losing the target starts one fade-out; the unfollow flag stops it restarting each frame.
+        // Clearing the buffer lets the next target fade in.
         if (targetObject == null && !unfollowTransitionNow)
         {
             followTransitionNow = false;
             unfollowTransitionNow = true;
+            followObjectBuffer = false;
             transitionStartTime = Time.time;
             transitionStartValue = weight;
         }

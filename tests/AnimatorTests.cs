@@ -39,4 +39,22 @@ public class AnimatorTests
         Assert.True(Play.Until(() => animator.lookAtWeight == 0, 1));
         Assert.Equal(Vector3.zero, animator.lookAtPosition);
     }
+
+    [Fact]
+    public void HeadTurnsToANewTargetAfterTheFollowedOneIsDestroyed()
+    {
+        Play.Load(script: false);
+        Animator animator = Play.Get<Animator>("Dianya");
+        var ik = Play.Get<CharacterIKController>("Dianya");
+        ik.StartFollow(Play.Find("BellFront"));
+        Play.Seconds(0.5f);
+        Object.Destroy(Play.Find("BellFront"));
+        Play.Seconds(0.5f);
+        Assert.Equal(0, animator.lookAtWeight);
+
+        ik.StartFollow(Play.Find("BellCenter"));
+        Play.Seconds(0.5f);
+        Assert.Equal(1, animator.lookAtWeight);
+        Assert.Equal(Play.Find("BellCenter").transform.position, animator.lookAtPosition);
+    }
 }
