@@ -51,7 +51,7 @@ public class SunController : MonoBehaviour
     // サンプルで最初１回だけ実行される
     void Start()
     {
-        dateTime = new DateTime(dtYear, dtMonth, dtDay, dtHour, dtMinute, dtSecond);
+        dateTime = new DateTime(dtYear, dtMonth, Math.Min(dtDay, DateTime.DaysInMonth(dtYear, dtMonth)), dtHour, dtMinute, dtSecond);
     }
 
     // サンプルでは毎フレーム実行される
@@ -81,7 +81,7 @@ public class SunController : MonoBehaviour
             // Rebuilt from the int fields every frame so inspector edits apply at once; an
             // automatic step writes the advanced time back into those fields, so the next frame
             // starts from it.
-            dateTime = new DateTime(dtYear, dtMonth, dtDay, dtHour, dtMinute, dtSecond);
+            dateTime = new DateTime(dtYear, dtMonth, Math.Min(dtDay, DateTime.DaysInMonth(dtYear, dtMonth)), dtHour, dtMinute, dtSecond);
             if (autoTimeAdd && timeAddFlag) //自動で時間を進める場合
             {
                 // Adds speed × elapsed real seconds, rounded to whole seconds; speed 60 with 0.5 s

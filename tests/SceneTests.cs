@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -32,6 +33,18 @@ public class SunTests
         var sun = Play.Get<SunController>("Sun");
         sun.SetGeoLocation(100, -200, 400);
         Assert.Equal(new Vector3(90, -180, 360), sun.GetGeoLocation());
+    }
+
+    [Fact]
+    public void ADayPastTheMonthsEndIsTakenAsItsLastDay()
+    {
+        Play.Load(script: false);
+        var sun = Play.Get<SunController>("Sun");
+        sun.SetDateTime(new DateTime(2025, 1, 31, 12, 0, 0));
+        typeof(SunController).GetField("dtMonth", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sun, 2);
+        PlayerLoop.Frame();
+        Assert.Equal(new DateTime(2025, 2, 28, 12, 0, 0), sun.GetDateTime());
+        Assert.NotEqual(Color.black, Play.Get<Light>("Sun").color);
     }
 }
 
