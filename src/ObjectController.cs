@@ -524,14 +524,14 @@ public class ObjectController : MonoBehaviour
     // グローバル姿勢をローカル座標系の姿勢に変換
     Quaternion GlobalRotationOnLocalSystem(Quaternion global) {
 
-        return global * Quaternion.Inverse(GetRotationOfLocalSystem());
+        return Quaternion.Inverse(GetRotationOfLocalSystem()) * global;
     }
 
 
     // ローカル姿勢をグローバル座標系の姿勢に変換
     Quaternion LocalRotationOnGlobalSystem(Quaternion local) {
 
-        return local * GetRotationOfLocalSystem();
+        return GetRotationOfLocalSystem() * local;
     }
 
 
@@ -676,6 +676,8 @@ public class ObjectController : MonoBehaviour
 
         UpdateFromTransform();
 
+        positionMoveStartIsDefined = false;
+
         // The offset is added in the chosen space to the pose just read. For example, local
         // (0,1,0) raises the object one unit along its parent's up.
         positionMoveTargetValue = (local) ? (objectLocalPosition + pos) : (objectGlobalPosition + pos);
@@ -695,6 +697,8 @@ public class ObjectController : MonoBehaviour
     public void RotationAdd(float pitch, float yaw, float roll, float sec, bool sine, bool power, float exponent, bool local) {
 
         UpdateFromTransform();
+
+        rotationMoveStartIsDefined = false;
 
         Quaternion rotationX = Quaternion.AngleAxis(-pitch, Vector3.right);
         Quaternion rotationY = Quaternion.AngleAxis(yaw, Vector3.up);

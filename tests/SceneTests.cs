@@ -129,6 +129,11 @@ public class ObjectTests
         Play.Near(Vector3.zero, piece.localPosition);
         Play.Near(Vector3.forward, piece.localRotation * Vector3.forward);
         Play.Near(Vector3.up, piece.localRotation * Vector3.up);
+
+        // Dianya, the eye camera's parent, faces +x.
+        Play.Get<ObjectController>("EyeCamera").SetRotation(30, 0, 0, 0, false, false, 1, true);
+        PlayerLoop.Frame();
+        Play.Near(new Vector3(0.866f, 0.5f, 0), Play.Find("EyeCamera").transform.forward);
     }
 
     [Fact]
@@ -141,6 +146,15 @@ public class ObjectTests
         PlayerLoop.Frame();
         Play.Near(new Vector3(-8, 41, 0), log.transform.position);
         Play.Near(new Vector3(0.866f, 0.5f, 0), log.transform.forward);
+
+        log.SetPositionFromTo(Vector3.zero, new Vector3(0, 10, 0), 0, false, false, 1, false);
+        log.SetRotationFromTo(0, 0, 0, 0, 90, 0, 0, false, false, 1, false);
+        PlayerLoop.Frame();
+        log.PositionAdd(new Vector3(0, 1, 0), 1, false, false, 1, false);
+        log.RotationAdd(0, 90, 0, 1, false, false, 1, false);
+        Play.Seconds(0.5f);
+        Assert.InRange(log.transform.position.y, 10.3f, 10.7f);
+        Assert.True(log.transform.forward.z < -0.5f, $"forward {log.transform.forward}");
 
         Transform camera = Play.Find("SceneCamera2").transform, target = Play.Find("BellCenter").transform;
         Play.Get<ObjectController>("SceneCamera2").StartLookAt(target.gameObject, 0.5f, true, false, 1);
@@ -160,6 +174,14 @@ public class ObjectTests
         Play.Seconds(0.5f);
         Play.Near(position, camera.position, 0);
         Play.Near(Vector3.right * -1, camera.forward);
+
+        // Shaking reads the pose back: the eye camera's parent is turned, so its local rotation must be too.
+        var eye = Play.Get<ObjectController>("EyeCamera");
+        eye.SetRotation(30, 0, 0, 0, false, false, 1, false);
+        PlayerLoop.Frame();
+        eye.StartVibration(1, 0, false, true, 0, false, false, 1);
+        PlayerLoop.Frame();
+        Play.Near(new Vector3(0, 0.5f, 0.866f), eye.transform.forward);
 
         Play.Get<GameController>("GameController").SetPause(true);
         Play.Get<ObjectController>("SceneCamera1").SetPosition(Vector3.zero, 0, false, false, 1, false);
