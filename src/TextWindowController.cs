@@ -210,7 +210,7 @@ public class TextWindowController : MonoBehaviour
                         {
                             // A command is a backslash plus one letter; any other backslash is
                             // printed as text.
-                            string checkString = textAll.Substring(cursor, 2);
+                            string checkString = textAll.Substring(cursor, System.Math.Min(2, textAll.Length - cursor));
 
                             // 強調コマンドの場合、emphの有効・無効を入れ替える
                             if (checkString.Equals("\\e"))
@@ -260,6 +260,7 @@ public class TextWindowController : MonoBehaviour
                     inputWaiting = true;
                     fastMode = false;
                     flashMode = false;
+                    pMode = false;
                     windowRabbit.SetActive(true);
                 }
                 // 文章更新処理
@@ -281,7 +282,7 @@ public class TextWindowController : MonoBehaviour
                         //強調・待機コマンドとの前方一致判定。
                         if (cStr.Equals("\\"))
                         {
-                            string checkString = textAll.Substring(cursor, 2);
+                            string checkString = textAll.Substring(cursor, System.Math.Min(2, textAll.Length - cursor));
                             if (checkString.Equals("\\e"))
                             {
                                 // 強調
@@ -325,7 +326,8 @@ public class TextWindowController : MonoBehaviour
                         if (cStr.Equals("\n"))
                         {
                             // 改行文字はそのまま追加
-                            text.text += "\n";
+                            // Inside emphasis it goes before the closing tag, so the span stays whole.
+                            text.text = (emphasis && text.text.EndsWith("</color>")) ? text.text.Insert(text.text.Length - "</color>".Length, "\n") : text.text + "\n";
                             cursor++;
                             continue;
                         }
@@ -333,7 +335,7 @@ public class TextWindowController : MonoBehaviour
                     }
 
                     // 描画実行判定（前方一致判定+文章待機）
-                    if (cursor < textAll.Length && now > textWaitingStartTime + textWaitingTime * textWaitingAccumulation)
+                    if (cursor < textAll.Length && now > textWaitingStartTime + (fastMode ? (textWaitingTime / 3) : textWaitingTime) * textWaitingAccumulation)
                     {
                         // The pause count is cleared only once a character is actually printed.
                         textWaitingAccumulation = 0;

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,6 +51,11 @@ public class DialogueTests
         Open("Script-002-Dianya");
         Play.Seconds(5);
         Assert.Equal("Hm? That piece on top looks <color=#ff8099>loose</color>.\nShould someone fix that?", Shown);
+
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Text", "Test-Emphasis.txt"), "A \\eglad\nday\\e!");
+        Open("Test-Emphasis");
+        Play.Seconds(2);
+        Assert.Equal("A <color=#ff8099>glad\nday</color>!", Shown);
     }
 
     [Fact]
@@ -79,6 +86,21 @@ public class DialogueTests
         Play.Seconds(5);
         Assert.Contains(blips.oneShots, clip => clip.name == "blip-p");
         Assert.Equal("blip-p", blips.oneShots.Last().name);
+
+        // Showing it all in the middle of the alternate voice leaves the next text in its own.
+        Play.Get<TextWindowController>("TextWindow").CloseWindow();
+        Play.Get<TextWindowController>("TextWindow").OpenWindow("Script-003-Bell", 1f, 1);
+        blips.oneShots.Clear();
+        Assert.True(Play.Until(() => blips.oneShots.LastOrDefault()?.name == "blip-p", 5));
+        Input.Press(KeyCode.Space);
+        PlayerLoop.Frame();
+        Input.Press(KeyCode.Space);
+        PlayerLoop.Frame();
+        Play.Get<TextWindowController>("TextWindow").OpenWindow("Script-001-Dianya", 1f);
+        blips.oneShots.Clear();
+        Play.Seconds(1);
+        Assert.NotEmpty(blips.oneShots);
+        Assert.All(blips.oneShots, clip => Assert.Equal("blip-dianya", clip.name));
     }
 
     [Fact]
