@@ -250,6 +250,7 @@ public class AudioController : MonoBehaviour
 		}
 		else
 		{
+			musicVolumeTransitionStart = musicVolumeTransitionNow = false;
 			musicSource.volume = volume;
 		}
 
@@ -271,6 +272,7 @@ public class AudioController : MonoBehaviour
 		}
 		else
 		{
+			envSoundVolumeTransitionStart = envSoundVolumeTransitionNow = false;
 			envSoundSource.volume = volume;
 		}
 
