@@ -101,14 +101,14 @@ public class CharacterIKController : MonoBehaviour
                     unfollowTransitionNow = false;
                     // Clearing the position happens only once weight reaches zero, so the head
                     // doesn't snap while still weighted.
-                    targetPos = new Vector3(0,0,0);
+                    targetPos = Vector3.zero;
                 }
             }
             else
             {
                 weight = 0.0f;
                 unfollowTransitionNow = false;
-                targetPos = new Vector3(0,0,0);
+                targetPos = Vector3.zero;
             }
         }
     }

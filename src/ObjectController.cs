@@ -17,14 +17,14 @@ public class ObjectController : MonoBehaviour
 
     // Original Transform
     [Header("Original Transform")]
-    [SerializeField] Vector3 objectGlobalPosition = new Vector3(0, 0, 0);
+    [SerializeField] Vector3 objectGlobalPosition = Vector3.zero;
     /// <summary>
     /// The global and local caches are kept in step: each write to one side recomputes the other
     /// from the parent's current pose. Update writes the caches to the transform, so a direct edit
     /// to the transform is overwritten unless UpdateFromTransform runs first.
     /// </summary>
     [SerializeField] Quaternion objectGlobalRotation;
-    [SerializeField] Vector3 objectLocalPosition = new Vector3(0, 0, 0);
+    [SerializeField] Vector3 objectLocalPosition = Vector3.zero;
     [SerializeField] Quaternion objectLocalRotation;
 
 

@@ -273,14 +273,14 @@ public class ViewController : MonoBehaviour
 
     float HorizontalToVerticalFov(float h, float aspect)
     {
-        // 114.59156 is 2 * Rad2Deg, turning the half-angle back into a full angle in degrees.
+        // 2 * Rad2Deg turns the half-angle back into a full angle in degrees.
         // Example: h = 90 at aspect 16/9 gives 2 * atan(1 / 1.778) ≈ 58.7 degrees vertical.
-        return 114.59156f * Mathf.Atan(Mathf.Tan((h * 0.5f) * Mathf.Deg2Rad) / aspect);
+        return 2 * Mathf.Rad2Deg * Mathf.Atan(Mathf.Tan((h * 0.5f) * Mathf.Deg2Rad) / aspect);
     }
 
     float VerticalToHorizontalFov(float v, float aspect)
     {
-        return 114.59156f * Mathf.Atan(Mathf.Tan((v * 0.5f) * Mathf.Deg2Rad) * aspect);
+        return 2 * Mathf.Rad2Deg * Mathf.Atan(Mathf.Tan((v * 0.5f) * Mathf.Deg2Rad) * aspect);
     }
 
     public void ChangeCamera(int index)
