@@ -190,7 +190,7 @@ public class TextWindowController : MonoBehaviour
                         if (text.text.Length >= "</color>".Length)
                         {
                             // If emphasised text ended with a closing tag, it is removed so the
-                            // rest joins the same span; line 537 closes it again.
+                            // rest joins the same span; the tag after the loop closes it again.
                             if (text.text.Substring(text.text.Length - "</color>".Length, "</color>".Length).Equals("</color>"))
                             {
                                 text.text = text.text.Substring(0, text.text.Length - "</color>".Length);
